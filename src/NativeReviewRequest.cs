@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class NativeReviewRequest
+{
+    public NativeReviewRequest()
+    {
+
+    }
+
+    public static void RequestReview()
+    {
+    }
+}
