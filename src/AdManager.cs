@@ -8,11 +8,11 @@ public class AdManager : Singleton<AdManager>
     static HZIncentivizedAd.AdDisplayListener ec;
     void Start()
     {
-        HZBannerShowOptions showOptions = new HZBannerShowOptions();
+        showOptions = new HZBannerShowOptions();
         showOptions.Position = "bottom";
 
 
-        HZIncentivizedAd.AdDisplayListener ec = delegate (string adState, string adTag)
+        ec = delegate (string adState, string adTag)
         {
             if (adState.Equals("incentivized_result_complete"))
             {

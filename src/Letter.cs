@@ -31,7 +31,7 @@ public class Letter
 
     public void ResetGuessedLetter()
     {
-        OptionLetter.SetActive(false);
+        OptionLetter.SetActive(true);
         GuessedLetter = null;
     }
 }

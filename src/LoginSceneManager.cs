@@ -3,7 +3,7 @@ using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using Vellerel;
 
-public class LoginSceneManager : Singleton<RegisterSceneManager>
+public class LoginSceneManager : Singleton<LoginSceneManager>
 {
 	public InputField UsernameField;
 	public InputField PwdField;

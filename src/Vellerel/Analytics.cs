@@ -17,6 +17,11 @@ namespace Vellerel
         static Coroutine SceneRoutine = null;
         short ping;
 
+        public static class EventCategory
+        {
+            public const short Core = 0;
+        }
+
         private void Start()
         {
             SceneManager.activeSceneChanged += SceneChanged;

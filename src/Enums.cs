@@ -1,0 +1,10 @@
+public class Enums
+{
+    public enum GameState
+    {
+        MENU,
+        PLAYING,
+        PAUSED,
+        GAME_OVER
+    }
+}

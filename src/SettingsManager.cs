@@ -1,0 +1,4 @@
+public static class SettingsManager
+{
+    public static int ColorSwitchSelectedBall;
+}
