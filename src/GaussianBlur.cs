@@ -175,7 +175,10 @@ public class GaussianBlur : MonoBehaviour
         Camera.main.Render();
         RenderTexture.active = rt;
         tex.ReadPixels(new Rect(0, 0, width, height), 0, 0);
+        tex.Apply();
         Camera.main.targetTexture = null;
+        RenderTexture.active = null;
+        Destroy(rt);
         return Sprite.Create(tex, new Rect(0.0f, 0.0f, width, height), new Vector2(0.5f, 0.5f), 100.0f);
     }
 }

@@ -31,7 +31,7 @@ public class ReferenceManager : Singleton<ReferenceManager>
         using (StreamWriter sw = new StreamWriter("Colors.txt", false)) 
         for (int i = 0; i < Colors.Length; i++)
         {
-            sw.WriteLine("= new Color32(" + Colors[i].r + "," + Colors[i].g + "," + Colors[i].b + "," + Colors[i].a);
+            sw.WriteLine("= new Color32(" + Colors[i].r + "," + Colors[i].g + "," + Colors[i].b + "," + Colors[i].a + ")");
         }
 
     }

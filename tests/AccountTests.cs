@@ -1,4 +1,6 @@
+using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Reflection;
 using Facebook.Unity;
 using Newtonsoft.Json;
@@ -101,14 +103,21 @@ public class AccountTests : GameTest
     }
 
     [Fact]
-    public void ACreatedTransactionJoinsTheHistory()
+    public void ACreatedTransactionJoinsTheHistoryOrFails()
     {
         LogIn();
+        typeof(ApiHandler).GetField("TransactionHistory", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         UserTransaction[] history = null;
+        bool failed = false;
+        Offline(() => Go(ApiHandler.CreateTransaction(25, h => history = h, () => failed = true)));
+        Assert.True(failed);
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try { Go(ApiHandler.CreateTransaction(2.5f, h => history = h, () => { })); }
+        finally { CultureInfo.CurrentCulture = culture; }
+        Assert.Equal(2.5f, Assert.Single(history).amount);
         Go(ApiHandler.GetTransactions(h => history = h));
-        Assert.Empty(history);
-        Go(ApiHandler.CreateTransaction(25, h => history = h, () => { }));
-        Assert.Equal(25, Assert.Single(history).amount);
+        Assert.Equal(2.5f, Assert.Single(history).amount);
     }
 
     [Fact]
@@ -130,6 +139,14 @@ public class AccountTests : GameTest
         Assert.Equal(2, logins);
         Assert.Equal(name, ApiHandler.user.Username);
         Assert.True(ApiHandler.user.IsLoggedIn());
+
+        // The check that follows a login answered without a session keeps the server's coins.
+        ScoreManager.Instance.AddScore(1500);
+        Go(ApiHandler.UploadScore(1, () => { }));
+        MethodInfo check = typeof(ApiHandler).GetMethod("LoginCheckWithFB", BindingFlags.NonPublic | BindingFlags.Instance);
+        Go((IEnumerator)check.Invoke(ApiHandler.Instance, new object[] { System.Environment.GetEnvironmentVariable("FB_ACCESS_TOKEN"), (System.Action)(() => logins++), null }));
+        Assert.Equal(3, logins);
+        Assert.Equal(1500, ScoreManager.Coins);
     }
 
     [Fact]

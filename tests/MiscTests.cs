@@ -48,6 +48,7 @@ public class MiscTests : GameTest
         camera.Picture = new Color32[Screen.width * Screen.height];
         camera.Picture[32 * Screen.width + 18] = new Color32(255, 255, 255, 255);
         Assert.Equal(255, GaussianBlur.GetScreenShot().texture.GetPixels32()[32 * Screen.width + 18].r);
+        Assert.Null(RenderTexture.active);
 
         Sprite blurred = null;
         ScoreManager.Instance.StartCoroutine(GaussianBlur.GetScreenBlurred(s => blurred = s));

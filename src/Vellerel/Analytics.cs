@@ -43,7 +43,7 @@ namespace Vellerel
         }
         IEnumerator _Event(string pv_id, short ping,string message,double score)
         {
-            WWW www = new WWW(BASE_URL + "res=" + Screen.height + "x" + Screen.width + "&uid=" + ApiHandler.user.ID+"&action_name="+Utils.MyEscapeURL(SceneManager.GetActiveScene().name) + "&url=action_name&pv_id=" + pv_id + "&ping=" + ping + "&e_v=" + score+ "&e_c=Score&e_n=" + Utils.MyEscapeURL(message)+ "&e_a=%220%22&idsite=" + SITE_ID + "&rec=" + REC);
+            WWW www = new WWW(BASE_URL + "res=" + Screen.width + "x" + Screen.height + "&uid=" + ApiHandler.user.ID+"&action_name="+Utils.MyEscapeURL(SceneManager.GetActiveScene().name) + "&url=action_name&pv_id=" + pv_id + "&ping=" + ping + "&e_v=" + score+ "&e_c=Score&e_n=" + Utils.MyEscapeURL(message)+ "&e_a=%220%22&idsite=" + SITE_ID + "&rec=" + REC);
             yield return www;
         }
 
@@ -53,16 +53,16 @@ namespace Vellerel
         }
         void OnApplicationPause(bool pause)
         {
-            NewScene("pause");
+            if (pause) NewScene("pause");
         }
         void OnApplicationFocus(bool focus)
         {
-            NewScene(SceneManager.GetActiveScene().name);
+            if (focus) NewScene(SceneManager.GetActiveScene().name);
         }
 
         IEnumerator _SceneChanged(string SceneName)
         {
-            WWW www = new WWW(BASE_URL + "res=" + Screen.height + "x" + Screen.width + "&uid=" + ApiHandler.user.ID+"&action_name="+Utils.MyEscapeURL(SceneName) + "&url=action_name&pv_id=" + SceneId + "&ping=" + ping + "&idsite=" + SITE_ID+ "&rec=" + REC);
+            WWW www = new WWW(BASE_URL + "res=" + Screen.width + "x" + Screen.height + "&uid=" + ApiHandler.user.ID+"&action_name="+Utils.MyEscapeURL(SceneName) + "&url=action_name&pv_id=" + SceneId + "&ping=" + ping + "&idsite=" + SITE_ID+ "&rec=" + REC);
             ping = 0;
             if(SceneRoutine != null)
             {

@@ -1,6 +1,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
 using Facebook.Unity;
 using Newtonsoft.Json;
 using UnityEngine;
@@ -107,6 +109,7 @@ namespace Vellerel
             WWW www = new WWW(COUNTRY_URL, null, Headers);
             yield return www;
             
+            if (www.error != null) yield break;
 
             Countries =JsonConvert.DeserializeObject<APIResponseCountries>(www.text).data;
             PlayerPrefs.SetString("TC_COUNTRIES",JsonConvert.SerializeObject(Countries));
@@ -178,6 +181,7 @@ namespace Vellerel
             else if (response.errors.ContainsKey(KEY_USERNAME)) OnFail(ErrorCode.USERNAME_REQUIRED);
             else if (response.errors.ContainsKey(KEY_PASSWORD))
                 OnFail((ErrorCode)response.errors[KEY_PASSWORD][0].code);
+            else OnFail((ErrorCode)response.errors.Values.First()[0].code);
         }
 
         public static IEnumerator GetMe(Action OnSuccess, Action<ErrorCode> OnFail)
@@ -215,6 +219,7 @@ namespace Vellerel
                 if (response.errors.ContainsKey(KEY_USERNAME)) OnFail(ErrorCode.USERNAME_REQUIRED);
                 else if (response.errors.ContainsKey(KEY_PASSWORD))
                     OnFail((ErrorCode)response.errors[KEY_PASSWORD][0].code);
+                else OnFail((ErrorCode)response.errors.Values.First()[0].code);
             }
         }
 
@@ -455,10 +460,10 @@ namespace Vellerel
             {
                 PlayerPrefs.DeleteAll();
                 user = new User();
-                SetUserInfo(_response.data);
                 ScoreManager.Instance.AddScore(-ScoreManager.Coins);
                 ScoreManager.Instance.AddExperience(-ScoreManager.Experience);
                 ScoreManager.Instance.AddIngot(-ScoreManager.Ingots);
+                SetUserInfo(_response.data);
                 OnSuccess();
             }
             else
@@ -471,7 +476,7 @@ namespace Vellerel
         {
             WWWForm form = new WWWForm();
 
-            form.AddField(KEY_AMOUNT, Amount.ToString());
+            form.AddField(KEY_AMOUNT, Amount.ToString(CultureInfo.InvariantCulture));
             form.AddField(KEY_LEADERBOARD_ID, 2);
             form.AddField(KEY_SCORE, 0);
 
@@ -484,17 +489,20 @@ namespace Vellerel
             yield return www;
             if (www.error != null)
             {
+                OnFail();
                 yield break;
             }
             ApiResponse<UserTransaction> response = JsonConvert.DeserializeObject<ApiResponse<UserTransaction>>(www.text);
             if (response.status)
             {
+                if (TransactionHistory == null) TransactionHistory = new UserTransaction[0];
                 UserTransaction[] temp = new UserTransaction[TransactionHistory.Length + 1];
                 Array.Copy(TransactionHistory, temp, TransactionHistory.Length);
                 temp[TransactionHistory.Length] = response.data;
                 TransactionHistory = temp;
                 OnSuccess(TransactionHistory);
             }
+            else OnFail();
         }
 
         static UserTransaction[] TransactionHistory = null;
@@ -518,6 +526,7 @@ namespace Vellerel
                 yield break;
             }
             ApiResponse<UserTransaction[]> response = JsonConvert.DeserializeObject<ApiResponse<UserTransaction[]>>(www.text);
+            if (!response.status) yield break;
 
             TransactionHistory = response.data;
             PlayerPrefs.SetString("TC_TRANSACTION_HOSTORY",JsonConvert.SerializeObject(TransactionHistory));
