@@ -5,21 +5,21 @@ using UnityEngine.SceneManagement;
 public class AdManager : Singleton<AdManager>
 {
     static HZBannerShowOptions showOptions;
-    static HZIncentivizedAd.AdDisplayListener ec;
+    static HZIncentivizedAd.AdDisplayListener displayListener;
     void Start()
     {
         showOptions = new HZBannerShowOptions();
         showOptions.Position = "bottom";
 
 
-        ec = delegate (string adState, string adTag)
+        displayListener = delegate (string adState, string adTag)
         {
             if (adState.Equals("incentivized_result_complete"))
             {
                 ScoreManager.Instance.AddScore(50);
             }
         };
-        HZIncentivizedAd.SetDisplayListener(ec);
+        HZIncentivizedAd.SetDisplayListener(displayListener);
         HeyzapAds.ShowDebugLogs();
         HeyzapAds.Start("YOUR_HEYZAP_PUBLISHER_ID", HeyzapAds.FLAG_NO_OPTIONS);
         HZInterstitialAd.Fetch();

@@ -36,8 +36,8 @@ public class LoginSceneManager : Singleton<LoginSceneManager>
 
 		}
 	}
-	void OnFail(ErrorCode x){
-		switch(x){
+	void OnFail(ErrorCode error){
+		switch(error){
 			case ErrorCode.NETWORK_PROBLEM:
 				NotificationManager.Instance.HideNotification();
 				NotificationManager.Instance.ShowNotification("Cannot connect to the internet.", NotificationType.ERROR);

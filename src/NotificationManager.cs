@@ -101,7 +101,7 @@ public class NotificationManager : Singleton<NotificationManager>
         if(Notifications.Count > 0)
         {
             Notification n = Notifications.Dequeue();
-            ShowNotification(n.Message, n.t, n.Title);
+            ShowNotification(n.Message, n.Type, n.Title);
         }
         else if(NotificationObject != null)
             NotificationObject.SetActive(false);
@@ -110,13 +110,13 @@ public class NotificationManager : Singleton<NotificationManager>
     private class Notification
     {
         public string Message;
-        public NotificationType t;
+        public NotificationType Type;
         public string Title;
 
-        public Notification(string Message, NotificationType t, string Title)
+        public Notification(string Message, NotificationType Type, string Title)
         {
             this.Message = Message;
-            this.t = t;
+            this.Type = Type;
             this.Title = Title;
         }
     }
