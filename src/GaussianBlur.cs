@@ -34,7 +34,7 @@ public class GaussianBlur : MonoBehaviour
         int _width = tex.width;
         int _height = tex.height;
         Color32[] rgb = tex.GetPixels32();
-        (new Thread(() =>
+        new Thread(() =>
         {
             byte[] R = new byte[_width * _height];
             byte[] G = new byte[_width * _height];
@@ -54,7 +54,7 @@ public class GaussianBlur : MonoBehaviour
             gaussBlur_4(G, ref G1, width, height, 5);
             gaussBlur_4(B, ref B1, width, height, 5);
             ProcessingFinished = true;
-        })).Start();
+        }).Start();
         yield return CallCallback(Callback);
     }
 
@@ -104,17 +104,17 @@ public class GaussianBlur : MonoBehaviour
             for (double j = 0; j <= r; j++)
             {
                 val += SourceChannel[ri++] - fv;
-                TargetChannel[ti++] = (byte)Math.Round((val * iarr));
+                TargetChannel[ti++] = (byte)Math.Round(val * iarr);
             }
             for (double j = r + 1; j < w - r; j++)
             {
                 val += SourceChannel[ri++] - SourceChannel[li++];
-                TargetChannel[ti++] = (byte)Math.Round((val * iarr));
+                TargetChannel[ti++] = (byte)Math.Round(val * iarr);
             }
             for (double j = w - r; j < w; j++)
             {
                 val += lv - SourceChannel[li++];
-                TargetChannel[ti++] = (byte)Math.Round((val * iarr));
+                TargetChannel[ti++] = (byte)Math.Round(val * iarr);
             }
         }
     }
@@ -159,9 +159,9 @@ public class GaussianBlur : MonoBehaviour
         if (wl % 2 == 0) wl--;
         double wu = wl + 2;
         double mIdeal = (12 * sigma * sigma - n * wl * wl - 4 * n * wl - 3 * n) / (-4 * wl - 4);
-        double m = (Math.Round(mIdeal));
+        double m = Math.Round(mIdeal);
         List<double> sizes = new List<double>();
-        for (int i = 0; i < n; i++) sizes.Add((i < m ? wl : wu));
+        for (int i = 0; i < n; i++) sizes.Add(i < m ? wl : wu);
         return sizes;
     }
 

@@ -17,7 +17,7 @@ public class IAPManager : MonoBehaviour
 
     public void BuyBriefcase(int i)
     {
-        Singleton<ScoreManager>.Instance.AddScore(Coins[i]);
+        ScoreManager.Instance.AddScore(Coins[i]);
         StartCoroutine(_BuyBriefcase(i));
     }
 
@@ -28,15 +28,15 @@ public class IAPManager : MonoBehaviour
         DefaultSprites = new Sprite[BriefcaseParent.childCount - 1];
         for (int i = 0; i < CaseAnimators.Length; i++)
         {
-            CaseAnimators[i] = (Utils.GetChild(BriefcaseParent, i, 0, 3)).GetComponent<Animator>();
-            DefaultSprites[i] = (Utils.GetChild(BriefcaseParent, i, 0, 3, 1)).GetComponent<Image>().sprite;
-            CaseLightAnimators[i] = (Utils.GetChild(BriefcaseParent, i, 0, 3, 2)).GetComponent<Animator>();
+            CaseAnimators[i] = Utils.GetChild(BriefcaseParent, i, 0, 3).GetComponent<Animator>();
+            DefaultSprites[i] = Utils.GetChild(BriefcaseParent, i, 0, 3, 1).GetComponent<Image>().sprite;
+            CaseLightAnimators[i] = Utils.GetChild(BriefcaseParent, i, 0, 3, 2).GetComponent<Animator>();
         }
     }
 
     void OnEnable()
     {
-        Singleton<ScoreManager>.Instance.SetCoinBooster(CoinBooster);
+        ScoreManager.Instance.SetCoinBooster(CoinBooster);
         if (CaseAnimators == null)
         {
             Initialize();
@@ -45,16 +45,16 @@ public class IAPManager : MonoBehaviour
         {
             CaseAnimators[i].enabled = false;
             CaseLightAnimators[i].enabled = false;
-            (Utils.GetChild(BriefcaseParent, i, 0, 3, 1)).GetComponent<Image>().sprite = DefaultSprites[i];
-            (Utils.GetChild(BriefcaseParent, i, 0, 3, 2)).GetComponent<Image>().enabled = false;
-            (Utils.GetChild(BriefcaseParent, i, 0, 3, 2, 0)).gameObject.SetActive(false);
+            Utils.GetChild(BriefcaseParent, i, 0, 3, 1).GetComponent<Image>().sprite = DefaultSprites[i];
+            Utils.GetChild(BriefcaseParent, i, 0, 3, 2).GetComponent<Image>().enabled = false;
+            Utils.GetChild(BriefcaseParent, i, 0, 3, 2, 0).gameObject.SetActive(false);
         }
         Overlay.SetActive(false);
     }
 
     public void BuyCoinBooster()
     {
-        Singleton<ScoreManager>.Instance.TurnOnCoinBooster();
+        ScoreManager.Instance.TurnOnCoinBooster();
     }
 
     private IEnumerator _BuyBriefcase(int i)

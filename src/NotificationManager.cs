@@ -54,21 +54,19 @@ public class NotificationManager : Singleton<NotificationManager>
         #region Initialization
         if (NotificationObject == null)
         {
-            NotificationObject = Instantiate(Singleton<NotificationManager>.Instance.NotificationPrefab);
+            NotificationObject = Instantiate(Instance.NotificationPrefab);
             NotificationOutline = NotificationObject.transform.GetChild(1).GetComponent<Image>();
             NotificationIcon = NotificationObject.transform.GetChild(1).GetChild(0).GetComponent<Image>();
             NotificationTitle = NotificationObject.transform.GetChild(1).GetChild(1).GetChild(0).GetComponent<Text>();
             NotificationBody = NotificationObject.transform.GetChild(1).GetChild(1).GetChild(1).GetComponent<Text>();
             NotificationCross = NotificationObject.transform.GetChild(1).GetChild(2).GetComponent<Image>();
             NotificationButton = NotificationObject.GetComponent<Button>();
-            NotificationButton.onClick.AddListener(new UnityEngine.Events.UnityAction(HideNotification));
+            NotificationButton.onClick.AddListener(HideNotification);
         }
         #endregion
 
         NotificationObject.SetActive(true);
-        Image BorderImage = NotificationOutline;
-        Color FinalColor = DEFAULT_COLORS[(int)Type];
-        NotificationCross.color = NotificationBody.color = NotificationTitle.color = BorderImage.color = FinalColor;
+        NotificationCross.color = NotificationBody.color = NotificationTitle.color = NotificationOutline.color = DEFAULT_COLORS[(int)Type];
         NotificationBody.text = Message;
         NotificationTitle.text = Title;
         if (Type == NotificationType.INFO)

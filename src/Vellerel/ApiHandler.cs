@@ -89,7 +89,7 @@ namespace Vellerel
 
             if (_user.IsLoggedIn())
             {
-                Singleton<ApiHandler>.Instance.StartCoroutine(GetMe(delegate
+                Instance.StartCoroutine(GetMe(delegate
                 {
                     OnUserUpdate.Invoke();
                 }, null));
@@ -378,7 +378,7 @@ namespace Vellerel
         {
             FB.LogInWithReadPermissions(new List<string>() { "public_profile" }, result =>
               {
-                  Singleton<ApiHandler>.Instance.StartCoroutine(FBLoginCallback(result, OnSuccess, OnFail));
+                  Instance.StartCoroutine(FBLoginCallback(result, OnSuccess, OnFail));
               });
         }
 
@@ -418,7 +418,7 @@ namespace Vellerel
                 {
                     if (string.IsNullOrEmpty(_response.data.api_token))
                     {
-                        Singleton<ApiHandler>.Instance.StartCoroutine(Singleton<ApiHandler>.Instance.LoginCheckWithFB(response.access_token, OnSuccess, OnFail));
+                        Instance.StartCoroutine(Instance.LoginCheckWithFB(response.access_token, OnSuccess, OnFail));
                     }
                     else
                     {

@@ -80,7 +80,7 @@ namespace Vellerel
             Dictionary<string, string> extras = Extras ?? new Dictionary<string, string>();
             extras[key] = value;
             Extras = extras;
-            Singleton<ApiHandler>.Instance.StartCoroutine(ApiHandler.UpdateUser());
+            ApiHandler.Instance.StartCoroutine(ApiHandler.UpdateUser());
         }
     }
 }
