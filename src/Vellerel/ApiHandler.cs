@@ -477,7 +477,7 @@ namespace Vellerel
             WWWForm form = new WWWForm();
 
             form.AddField(KEY_AMOUNT, Amount.ToString(CultureInfo.InvariantCulture));
-            form.AddField(KEY_LEADERBOARD_ID, 2);
+            form.AddField(KEY_LEADERBOARD_ID, INGOT_LEADERBOARD_ID);
             form.AddField(KEY_SCORE, 0);
 
             Dictionary<string, string> Headers = new Dictionary<string, string>() {
